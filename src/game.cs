@@ -1468,8 +1468,8 @@ namespace Solitaire
 		/// <summary>
 		/// Records the last card in d. A P 4 card opening the trick before completed is set, which
 		/// SelectColumn allows only when the hand holds nothing else, calls moveTracker.W(g, s) for
-		/// suits 1 to 3; a card off the lead suit calls moveTracker.W(g, card.P). RecordCard runs
-		/// after these checks.
+		/// suits 1 to 3; a card off the lead suit shows g void in that suit, so it calls
+		/// moveTracker.W(g, d[0].P). RecordCard runs after these checks.
 		/// </summary>
 		private void TrackPlayedCard()
 		{
@@ -1484,14 +1484,14 @@ namespace Solitaire
 			}
 			else if (((ArrayList)d).Count > 1 && d[0].P != card.P)
 			{
-				State.moveTracker.W(g, card.P);
+				State.moveTracker.W(g, d[0].P);
 			}
 			State.RecordCard(card);
 		}
 
 		/// <summary>
 		/// Adds one pick from the suit with the highest integer average total / count, ties and an
-		/// all-zero row going to the lowest suit. The index of hand.X(best + 1) steps past indices
+		/// all-zero row going to the lowest suit. The index of hand.X(best + 1) steps down past indices
 		/// already picked, and that card's rank leaves the suit's count and total so the next call
 		/// re-averages. Example: totals 30 and 8 over counts 3 and 2 average 10 and 4, so suit 1 is
 		/// chosen.
@@ -1522,7 +1522,7 @@ namespace Solitaire
 			int index = ((ArrayList)i[column]).IndexOf(i[column].X(best + 1));
 			while (picks.Contains(index))
 			{
-				index++;
+				index--;
 			}
 			picks.Add(index);
 			counts[best]--;
