@@ -93,6 +93,35 @@ public class GameTests
 	}
 
 	[Fact]
+	public void Pass_TheSeatPassedTheTwoOfClubsLeadsIt()
+	{
+		Table table = new Table();
+		I board = table.board;
+		while (board.t == F.Q.AwaitingPass)
+		{
+			table.Act();
+		}
+		while (table.State.columns[3].Count == 0)
+		{
+			table.Step();
+		}
+		// West's pile, going left to North, gets the two of clubs for one of its cards.
+		D.L pile = table.State.columns[1];
+		foreach (D.L hand in board.i)
+		{
+			D.L from = hand;
+			if (from.O(2, 1))
+			{
+				pile.A(ref from, from.IndexOf(from.X(2, 1)), false);
+				from.A(ref pile, 0, true);
+			}
+		}
+		table.Run();
+		Assert.True(board.d[0].P == 2 && board.d[0].O == 1);
+		Assert.Equal(2, table.State.resumeColumn);
+	}
+
+	[Fact]
 	public void Play_EachTrickGoesToItsHighestCardOfTheLedSuitWithItsPoints()
 	{
 		Table table = new Table();

@@ -65,7 +65,7 @@ class Table
 				return;
 			}
 		}
-		Assert.True(false, "seat 0 has no card the board takes");
+		Assert.Fail("seat 0 has no card the board takes");
 	}
 
 	/// <summary>
@@ -116,8 +116,11 @@ class Table
 			board.e.A(ref next, 0, true);
 		}
 		board.i[0].K();
-		State.Reset(ref board.d);
-		State.moveTracker.W(ref board.i, ref board.n);
+		D.L played = board.d;
+		D.L[] hands = board.i;
+		G[] seats = board.n;
+		State.Reset(ref played);
+		State.moveTracker.W(ref hands, ref seats);
 		board.g = seat;
 		board.stage = I.Stage.Tricks;
 		board.t = F.Q.Playing;

@@ -398,7 +398,12 @@ namespace D
 					card = held;
 				}
 			}
-			if (!(card is null) && !i[0].Pick(card) && stage == Stage.Tricks && t == F.Q.Playing && g == 0 && d.Count < n.Length && CanDropOn(card))
+			if (card is null)
+			{
+				return;
+			}
+			// A handler set by S takes the click; else in trick play t tells whether seat 0 is to play.
+			if (!i[0].Pick(card) && stage == Stage.Tricks && t == F.Q.Playing && CanDropOn(card))
 			{
 				w = string.Empty;
 				C(card, ref i[0]);

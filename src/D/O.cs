@@ -13,7 +13,10 @@ namespace D
 		private ArrayList[,,] ranks;
 		private L[] hands;
 		private L trick;
-		private int held;
+		/// <summary>
+		/// How many cards the hands held when Forget last looked.
+		/// </summary>
+		private int counted;
 
 		/// <summary>
 		/// Hands the tracker the trick, which S reads.
@@ -57,7 +60,7 @@ namespace D
 					}
 				}
 			}
-			held = Held();
+			counted = CardsInHands();
 		}
 
 		/// <summary>
@@ -176,12 +179,12 @@ namespace D
 		/// </summary>
 		private void Forget()
 		{
-			int count = Held();
-			if (count == held)
+			int count = CardsInHands();
+			if (count == counted)
 			{
 				return;
 			}
-			held = count;
+			counted = count;
 			for (int suit = 1; suit <= 4; suit++)
 			{
 				for (int observer = 0; observer < hands.Length; observer++)
@@ -213,7 +216,7 @@ namespace D
 			return false;
 		}
 
-		private int Held()
+		private int CardsInHands()
 		{
 			int count = 0;
 			foreach (L hand in hands)
