@@ -1,5 +1,3 @@
-using System.Collections;
-
 namespace Solitaire
 {
 	public partial class GameBoard
@@ -27,10 +25,7 @@ namespace Solitaire
 				State.RemoveCard(card.P, card.O, column, target);
 			}
 			State.ApplyRandomMove(ref pile, B, column, target, n[column].A);
-			while (((ArrayList)pile).Count > 0)
-			{
-				i[target].A(ref pile, 0, target != 0);
-			}
+			i[target].TakeAll(ref pile, target != 0);
 			i[target].A();
 		}
 	}

@@ -186,23 +186,20 @@ namespace D
 
 		/// <summary>
 		/// Plays the card of suit and rank for seat g when it can go now without taking the trick:
-		/// into an open trick (or as a lead, when lead is set), under the winning card of the led
-		/// suit or, as the tracker knows seat g's hand, holding none of that suit. True when played.
+		/// into an open trick, under the winning card of the led suit or, as the tracker knows seat
+		/// g's hand, holding none of that suit. True when played; the flag does not change that.
 		/// </summary>
 		protected bool M_(int suit, int rank, bool lead, ref O tracker)
 		{
 			M card = i[g].X(suit, rank);
-			if (card is null || d.Count == 0 && !lead)
+			if (card is null || d.Count == 0)
 			{
 				return false;
 			}
-			if (d.Count > 0)
+			int led = d[0].P;
+			if (led == suit ? rank > d.X(led).O : tracker.K(g, g, led).Count > 0)
 			{
-				int led = d[0].P;
-				if (led == suit ? rank > d.X(led).O : tracker.K(g, g, led).Count > 0)
-				{
-					return false;
-				}
+				return false;
 			}
 			C(card, ref i[g]);
 			return true;
@@ -260,10 +257,10 @@ namespace D
 			Array.Clear(p, 0, p.Length);
 			for (int seat = 0; seat < i.Length; seat++)
 			{
-				Gather(ref i[seat]);
+				m.TakeAll(ref i[seat], true);
 			}
-			Gather(ref d);
-			Gather(ref e);
+			m.TakeAll(ref d, true);
+			m.TakeAll(ref e, true);
 			for (int index = m.Count - 1; index > 0; index--)
 			{
 				int other = B(index + 1) - 1;
@@ -303,10 +300,7 @@ namespace D
 		/// </summary>
 		protected virtual void ProcessSelection()
 		{
-			while (d.Count > 0)
-			{
-				e.A(ref d, 0, true);
-			}
+			e.TakeAll(ref d, true);
 		}
 
 		/// <summary>
@@ -499,14 +493,6 @@ namespace D
 			{
 				t = F.Q.Busy;
 				F.Y.B();
-			}
-		}
-
-		private void Gather(ref L pile)
-		{
-			while (pile.Count > 0)
-			{
-				m.A(ref pile, 0, true);
 			}
 		}
 

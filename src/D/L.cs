@@ -74,6 +74,17 @@ namespace D
 			card.a = B(Count - 1);
 		}
 
+		/// <summary>
+		/// Takes every card of source, in order, face down when down is set.
+		/// </summary>
+		internal void TakeAll(ref L source, bool down)
+		{
+			while (source.Count > 0)
+			{
+				A(ref source, 0, down);
+			}
+		}
+
 		public void A(PaintEventArgs args)
 		{
 			foreach (M card in this)
