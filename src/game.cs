@@ -888,18 +888,18 @@ namespace Solitaire
 				else
 				{
 					card = M_(ref hand, leadSuit, playLow);
-					// rank is reused as a hand index: the neighbour below (playLow) or above that
-					// suit-1 card is played instead.
+					// rank is reused as a hand index: the neighbour above (playLow, the lowest was
+					// picked) or below that suit-1 card is played instead.
 					if (card.P == 1 && card.O == o.d && hand.Q(1) > 1)
 					{
 						rank = ((ArrayList)hand).IndexOf(card);
 						if (playLow)
 						{
-							rank--;
+							rank++;
 						}
 						else
 						{
-							rank++;
+							rank--;
 						}
 						card = hand[rank];
 					}
@@ -973,7 +973,10 @@ namespace Solitaire
 		public override void DrawBoard(Graphics graphics)
 		{
 			base.DrawBoard(null);
-			graphics.FillRectangle(new SolidBrush(global::D.M.B(global::D.M.A.Board)), global::D.J.n);
+			using (SolidBrush brush = new SolidBrush(global::D.M.B(global::D.M.A.Board)))
+			{
+				graphics.FillRectangle(brush, global::D.J.n);
+			}
 			int x = 25;
 			int top = global::D.J.n.Y + 2;
 			int bottom = global::D.J.n.Bottom - 40;
@@ -981,8 +984,8 @@ namespace Solitaire
 			int columnWidth = (cell.Width - x) / n.Length;
 			cell.Size = new Size(columnWidth, global::D.R.i.Height + 2);
 			using (B.D renderer = new B.D(graphics))
+			using (Pen pen = new Pen(global::D.M.B(global::D.M.A.Grid)))
 			{
-				Pen pen = new Pen(global::D.M.B(global::D.M.A.Grid));
 				for (int player = 0; player < n.Length; player++)
 				{
 					if (player != 0)
@@ -1356,7 +1359,7 @@ namespace Solitaire
 			memoryStream.Write((byte[])first, length >> 1, length);
 			length = ((byte[])second).Length >> 1;
 			memoryStream.Write((byte[])second, 0, length);
-			return memoryStream.GetBuffer();
+			return memoryStream.ToArray();
 		}
 
 		/// <summary>

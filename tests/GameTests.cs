@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Drawing;
+using System.Reflection;
 using D;
 using Solitaire;
 using Xunit;
@@ -289,16 +290,16 @@ public class GameTests
 	public void AutoMove_FollowerChoiceChangesWithTheTrackersKnowledge()
 	{
 		Assert.Equal(10, Follow(false));
-		Assert.Equal(12, Follow(true));
+		Assert.Equal(11, Follow(true));
 	}
 
 	/// <summary>
-	/// Seat 1 follows the ten of spades holding the jack and king; with later seats known void in
-	/// spades it can't be beaten, so it sheds the king, else it plays the jack.
+	/// Seat 1 follows the ten of spades holding the jack and queen; with later seats known void in
+	/// spades it can't be beaten, so it sheds the queen, else it plays the jack below the queen.
 	/// </summary>
 	private static int Follow(bool laterSeatsVoid)
 	{
-		Table table = Tracked(new int[] { 1, 10, 1, 12, 2, 5 }, new int[] { 1, 9 });
+		Table table = Tracked(new int[] { 1, 10, 1, 11, 2, 5 }, new int[] { 1, 9 });
 		if (laterSeatsVoid)
 		{
 			table.State.moveTracker.W(2, 1);
@@ -306,6 +307,27 @@ public class GameTests
 		}
 		table.Step();
 		return table.board.d[1].O;
+	}
+
+	/// <summary>
+	/// Seat 1, the round's only scorer, can't surely take the ace of spades, so it plays low: the
+	/// king above its lowest spade, the queen.
+	/// </summary>
+	[Fact]
+	public void AutoMove_OnlyScorerPlaysTheSpadeAboveItsLowestQueen()
+	{
+		Table table = Tracked(new int[] { 1, 11, 1, 12, 2, 5 }, new int[] { 1, 13 });
+		table.State.solver.activeColumn = 1;
+		table.Step();
+		Assert.Equal(new int[] { 1, 12 }, new int[] { table.board.d[1].P, table.board.d[1].O });
+	}
+
+	[Fact]
+	public void Combine_JoinsOnlyTheBytesItWrites()
+	{
+		MethodInfo combine = typeof(GameBoard).GetMethod("Combine", BindingFlags.NonPublic | BindingFlags.Instance);
+		object joined = combine.Invoke(new Table().board, new object[] { new byte[] { 0, 1, 2, 3, 4, 5, 6, 7 }, new byte[] { 8, 9, 10, 11, 12, 13 } });
+		Assert.Equal(new byte[] { 2, 3, 4, 5, 8, 9, 10 }, joined);
 	}
 
 	[Fact]

@@ -206,12 +206,12 @@ namespace D
 		}
 
 		/// <summary>
-		/// The card of suit from hand that a follower falls back on: the highest when high is set (the
-		/// seat means to take the trick), else the lowest.
+		/// The card of suit from hand that a follower falls back on: the lowest when low is set, else
+		/// the highest.
 		/// </summary>
-		protected M M_(ref L hand, int suit, bool high)
+		protected M M_(ref L hand, int suit, bool low)
 		{
-			return high ? hand.X(suit) : hand.P(suit);
+			return low ? hand.P(suit) : hand.X(suit);
 		}
 
 		/// <summary>
