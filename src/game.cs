@@ -332,7 +332,7 @@ namespace Solitaire
 				int position = 0;
 				// Each pass consumes count cards from position as one suit group, so cards of one
 				// suit must sit together in hand.
-				while (position < ((ArrayList)hand).Count)
+				while (position < hand.Count)
 				{
 					int suit = hand[position].P;
 					// suit-- hands the 1-based suit to Q and leaves the 0-based index for the
@@ -395,7 +395,7 @@ namespace Solitaire
 			{
 				get
 				{
-					advanced = !((stepCount = (short)(stepCount + 1)) % columns.Length == 0);
+					advanced = ++stepCount % columns.Length != 0;
 					done = false;
 					return advanced;
 				}
@@ -432,7 +432,7 @@ namespace Solitaire
 					int index = 0;
 					foreach (D.L column in columns)
 					{
-						if (((ArrayList)column).Count == 0)
+						if (column.Count == 0)
 						{
 							break;
 						}
@@ -477,7 +477,7 @@ namespace Solitaire
 				index = 0;
 				foreach (D.L column in columns)
 				{
-					if (((ArrayList)column).Count != 0)
+					if (column.Count != 0)
 					{
 						return true;
 					}
@@ -503,7 +503,7 @@ namespace Solitaire
 			}
 			public void ApplyRandomMove(ref D.L cards, RandomRoll roll, int source, int target, int chance)
 			{
-				for (int position = 0; position < ((ArrayList)cards).Count; position++)
+				for (int position = 0; position < cards.Count; position++)
 				{
 					D.M card = cards[position];
 					int rank = card.O;
@@ -629,19 +629,19 @@ namespace Solitaire
 			int spacing = 2;
 			int offset = (int)A(spacing, 5);
 			int middle = ((Height - k.Height >> 1) - global::D.J.b);
-			i[0].E(new Point(spacing, Height - global::D.J.b - spacing), 1, (float)(int)A(spacing, o.a / n.Length), 0f);
-			i[1].E(new Point(spacing, middle), spacing, (float)spacing, 0f);
-			i[n.Length - 1].E(new Point(496 - global::D.J.a - spacing, middle), spacing, (float)(-spacing), 0f);
+			i[0].E(new Point(spacing, Height - global::D.J.b - spacing), 1, (int)A(spacing, o.a / n.Length), 0f);
+			i[1].E(new Point(spacing, middle), spacing, spacing, 0f);
+			i[n.Length - 1].E(new Point(496 - global::D.J.a - spacing, middle), spacing, -spacing, 0f);
 			if (HasFourPlayers)
 			{
-				i[spacing].E(new Point(248, spacing), spacing, (float)spacing, 0f);
+				i[spacing].E(new Point(248, spacing), spacing, spacing, 0f);
 				spacing += offset / spacing;
 			}
 			else
 			{
 				spacing += offset;
 			}
-			d.E(new Point(spacing, middle + Height - global::D.J.b - spacing >> 1), 1, (float)offset, 0f);
+			d.E(new Point(spacing, middle + Height - global::D.J.b - spacing >> 1), 1, offset, 0f);
 			State.DealStock(d);
 			if (++g == n.Length)
 			{
@@ -708,9 +708,9 @@ namespace Solitaire
 		{
 			int hearts = i[0].Q(SuitCount);
 			bool isHeart = card.P == SuitCount;
-			if (((ArrayList)e).Count == 0)
+			if (e.Count == 0)
 			{
-				if (((ArrayList)d).Count != 0)
+				if (d.Count != 0)
 				{
 					if (HasFourPlayers && (hearts == o.b || (hearts == o.c && card.P == 1 && card.O == o.d)))
 					{
@@ -740,9 +740,9 @@ namespace Solitaire
 					return false;
 				}
 			}
-			else if (((ArrayList)d).Count == 0)
+			else if (d.Count == 0)
 			{
-				if (!State.completed && hearts != ((ArrayList)i[0]).Count && isHeart)
+				if (!State.completed && hearts != i[0].Count && isHeart)
 				{
 					w = W(5);
 					return false;
@@ -774,7 +774,7 @@ namespace Solitaire
 		/// </summary>
 		protected override void DealNext()
 		{
-			int count = ((ArrayList)m).Count;
+			int count = m.Count;
 			if (count-- == 0)
 			{
 				State.pending = true;
@@ -830,7 +830,7 @@ namespace Solitaire
 			D.L hand = i[g];
 			int leadSuit = d[0].P;
 			D.M card = null;
-			bool firstTrick = ((ArrayList)e).Count == 0;
+			bool firstTrick = e.Count == 0;
 			bool canDump = State.solver.stalled || State.solver.activeColumn != g;
 			if (hand.Q(leadSuit) == 0)
 			{
@@ -841,7 +841,7 @@ namespace Solitaire
 				else
 				{
 					int hearts = hand.Q(SuitCount);
-					int count = ((ArrayList)hand).Count;
+					int count = hand.Count;
 					if (hearts != count)
 					{
 						ArrayList candidates = State.ComputeCandidates(hand);
@@ -881,7 +881,7 @@ namespace Solitaire
 				bool playLow = State.solver.activeColumn == 0 && p[0] > o.b * 3 / 2 || !canDump;
 				// When the S call returns true it has updated rank, and hand.X(leadSuit, rank) is
 				// played; otherwise M_ picks from the lead suit.
-				if (playLow && State.moveTracker.S(g, 0, ((ArrayList)d).Count, leadSuit, ref rank, playLow) || !playLow && State.moveTracker.S(g, leadSuit, ((ArrayList)d).Count, ref rank))
+				if (playLow && State.moveTracker.S(g, 0, d.Count, leadSuit, ref rank, playLow) || !playLow && State.moveTracker.S(g, leadSuit, d.Count, ref rank))
 				{
 					card = hand.X(leadSuit, rank);
 				}
@@ -892,7 +892,7 @@ namespace Solitaire
 					// picked) or below that suit-1 card is played instead.
 					if (card.P == 1 && card.O == o.d && hand.Q(1) > 1)
 					{
-						rank = ((ArrayList)hand).IndexOf(card);
+						rank = hand.IndexOf(card);
 						if (playLow)
 						{
 							rank++;
@@ -1078,7 +1078,7 @@ namespace Solitaire
 		/// </summary>
 		protected override bool TryDealStock()
 		{
-			if (((ArrayList)i[0]).Count == 0)
+			if (i[0].Count == 0)
 			{
 				Solver.BuildLayout(p, ref l, o.a != 52);
 				A_(Point.Empty);
@@ -1115,7 +1115,7 @@ namespace Solitaire
 			{
 				if (!HasFourPlayers && o.a == 52)
 				{
-					((ArrayList)m).Remove(m.P(3));
+					m.Remove(m.P(3));
 				}
 				k.Location = new Point(0, Height - global::D.J.b - 2 - k.Height);
 				v.a = new Point(463, 336);
@@ -1191,7 +1191,7 @@ namespace Solitaire
 				t = global::D.F.Q.AwaitingPass;
 				return;
 			}
-			if (((ArrayList)State.columns[0]).Count < 2)
+			if (State.columns[0].Count < 2)
 			{
 				D.L hand = card.C;
 				card.a -= hand.b;
@@ -1211,7 +1211,7 @@ namespace Solitaire
 		/// </summary>
 		private void SetAside(D.M card, int column)
 		{
-			State.columns[column].A(ref i[column], ((ArrayList)i[column]).IndexOf(card), false);
+			State.columns[column].A(ref i[column], i[column].IndexOf(card), false);
 		}
 
 		/// <summary>
@@ -1311,7 +1311,7 @@ namespace Solitaire
 		protected override void SelectColumn(bool selected)
 		{
 			D.L hand = i[g];
-			int limit = ((ArrayList)hand).Count;
+			int limit = hand.Count;
 			int hearts = hand.Q(4);
 			if (limit != hearts && !State.completed)
 			{
@@ -1421,7 +1421,7 @@ namespace Solitaire
 				}
 				AddLowIndices(ref picks, clubCount, spadeCount);
 				AddLowIndices(ref picks, diamondCount, spadeCount + clubCount);
-				int index = ((ArrayList)hand).Count;
+				int index = hand.Count;
 				while (picks.Count < MaxSelection)
 				{
 					if (!picks.Contains(index -= 1) && (hand[index].O != 1 || hand[index].P != 2))
@@ -1440,7 +1440,7 @@ namespace Solitaire
 				{
 					// The card leaves spadeTotal and spadeCount so PickHighestAverage does not
 					// count it.
-					picks.Add(((ArrayList)hand).IndexOf(hand.X(1, o.d)));
+					picks.Add(hand.IndexOf(hand.X(1, o.d)));
 					spadeTotal -= o.d;
 					spadeCount--;
 				}
@@ -1476,8 +1476,8 @@ namespace Solitaire
 		/// </summary>
 		private void TrackPlayedCard()
 		{
-			D.M card = d[((ArrayList)d).Count - 1];
-			if (((ArrayList)d).Count == 1 && !State.completed && card.P == SuitCount)
+			D.M card = d[d.Count - 1];
+			if (d.Count == 1 && !State.completed && card.P == SuitCount)
 			{
 				int suit = 1;
 				while (suit < SuitCount)
@@ -1485,7 +1485,7 @@ namespace Solitaire
 					State.moveTracker.W(g, suit++);
 				}
 			}
-			else if (((ArrayList)d).Count > 1 && d[0].P != card.P)
+			else if (d.Count > 1 && d[0].P != card.P)
 			{
 				State.moveTracker.W(g, d[0].P);
 			}
@@ -1522,7 +1522,7 @@ namespace Solitaire
 				}
 			}
 			best = averages.IndexOf(best);
-			int index = ((ArrayList)i[column]).IndexOf(i[column].X(best + 1));
+			int index = i[column].IndexOf(i[column].X(best + 1));
 			while (picks.Contains(index))
 			{
 				index--;
