@@ -185,7 +185,7 @@ namespace Solitaire
 						}
 					}
 				}
-				result = ((first ? start : values.IndexOf(best, start, count - start)));
+				result = first ? start : values.IndexOf(best, start, count - start);
 			}
 			else
 			{
@@ -457,13 +457,13 @@ namespace Solitaire
 				switch (stepCount % columns.Length)
 				{
 				case 1:
-					result = ((column + 1 == columns.Length ? 0 : column + 1));
+					result = column + 1 == columns.Length ? 0 : column + 1;
 					break;
 				case 2:
-					result = ((column - 1 < 0 ? columns.Length - 1 : column - 1));
+					result = column - 1 < 0 ? columns.Length - 1 : column - 1;
 					break;
 				default:
-					result = ((column - 2 < 0 ? column + 2 : column - 2));
+					result = column - 2 < 0 ? column + 2 : column - 2;
 					break;
 				}
 				return result;
@@ -628,13 +628,13 @@ namespace Solitaire
 		{
 			int spacing = 2;
 			int offset = (int)A(spacing, 5);
-			int middle = ((Height - k.Height >> 1) - global::D.J.b);
+			int middle = (Height - k.Height >> 1) - global::D.J.b;
 			i[0].E(new Point(spacing, Height - global::D.J.b - spacing), 1, (int)A(spacing, o.a / n.Length), 0f);
 			i[1].E(new Point(spacing, middle), spacing, spacing, 0f);
 			i[n.Length - 1].E(new Point(496 - global::D.J.a - spacing, middle), spacing, -spacing, 0f);
 			if (HasFourPlayers)
 			{
-				i[spacing].E(new Point(248, spacing), spacing, spacing, 0f);
+				i[2].E(new Point(248, spacing), spacing, spacing, 0f);
 				spacing += offset / spacing;
 			}
 			else
@@ -920,7 +920,7 @@ namespace Solitaire
 		{
 			int rows = o.b + 1;
 			int left = 10;
-			if (n.Length == MaxSelection)
+			if (!HasFourPlayers)
 			{
 				left = 15;
 			}
@@ -1239,7 +1239,7 @@ namespace Solitaire
 		protected override void LayoutButtons()
 		{
 			i[0].E(new Point(248, Height - global::D.J.b - 2), 1, 0f, 0f);
-			int middle = ((Height - k.Height >> 1) - global::D.J.b);
+			int middle = (Height - k.Height >> 1) - global::D.J.b;
 			i[1].E(new Point(2, middle), 1, 0f, 0f);
 			i[n.Length - 1].E(new Point(496 - global::D.J.a - 2, middle), 1, 0f, 0f);
 			if (HasFourPlayers)
@@ -1290,12 +1290,12 @@ namespace Solitaire
 		}
 
 		/// <summary>
-		/// Only while hasTopCard is false and points are split does it try base.M_ for the suit-1
+		/// Only while hasTopCard is false and points are split does it try M_ for the suit-1
 		/// card of rank o.d; success is recorded by TrackPlayedCard.
 		/// </summary>
 		protected override void TryAutoComplete()
 		{
-			if (!State.hasTopCard && State.solver.stalled && base.M_(1, o.d, false, ref State.moveTracker))
+			if (!State.hasTopCard && State.solver.stalled && M_(1, o.d, false, ref State.moveTracker))
 			{
 				TrackPlayedCard();
 			}
@@ -1312,7 +1312,7 @@ namespace Solitaire
 		{
 			D.L hand = i[g];
 			int limit = hand.Count;
-			int hearts = hand.Q(4);
+			int hearts = hand.Q(SuitCount);
 			if (limit != hearts && !State.completed)
 			{
 				limit -= hearts;
@@ -1410,7 +1410,7 @@ namespace Solitaire
 					{
 						picks.Add(spadeCount - 1);
 					}
-					if (spadeCount > SuitCount)
+					if (spadeCount > 4)
 					{
 						picks.Add(spadeCount - 2);
 					}
@@ -1540,7 +1540,7 @@ namespace Solitaire
 		/// </summary>
 		private void SetAsidePass(int column)
 		{
-			if (State.NextColumn(column) == 0 && base.B(100) <= n[column].A)
+			if (State.NextColumn(column) == 0 && B(100) <= n[column].A)
 			{
 				int limit = i.Length - 1;
 				int spadeCount;
