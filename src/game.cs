@@ -7,7 +7,7 @@
  * through MoveCard, and BeginPlay opens the first trick. During play every card goes through
  * TrackPlayedCard into RecordCard, so ComputeCandidates can rate held cards against the ranks
  * still out. When seat 0's hand empties, TryDealStock folds the round into the history with
- * BuildLayout, which DrawBoard and DrawScores render.
+ * AddRound, which DrawBoard and DrawScores render.
  */
 using System;
 using System.Collections;
@@ -20,7 +20,7 @@ namespace Solitaire
 {
 	/// <summary>
 	/// Holds static helpers plus two fields the board reads and writes each round; BoardState.Reset
-	/// makes a new Solver, so stalled starts false and activeColumn starts at −1 in every round.
+	/// makes a new Solver, so pointsSplit starts false and soleScorer starts at −1 in every round.
 	/// </summary>
 	public class Solver
 	{
@@ -30,10 +30,10 @@ namespace Solitaire
 		public delegate bool CardComparison(object value, int reference);
 		/// <summary>
 		/// Set by ProcessSelection once points have gone to a second seat in the round; while it is
-		/// false, activeColumn names the only seat that has taken points so far, or −1 if none has.
+		/// false, soleScorer names the only seat that has taken points so far, or −1 if none has.
 		/// </summary>
-		public bool stalled;
-		public int activeColumn = -1;
+		public bool pointsSplit;
+		public int soleScorer = -1;
 
 		public static bool IsGreaterThan(object value, int reference)
 		{
@@ -72,7 +72,7 @@ namespace Solitaire
 		/// scoring 26 give the row 36/20/56/66. Once 13 rows exist the oldest is dropped before
 		/// adding, so at most 13 are kept.
 		/// </summary>
-		public static void BuildLayout(int[] roundScores, ref ArrayList[] totals, bool shortDeck)
+		public static void AddRound(int[] roundScores, ref ArrayList[] totals, bool shortDeck)
 		{
 			int allPoints = shortDeck ? 18 : 26;
 			// An empty history means no round is recorded yet, so the first row is the round
@@ -194,17 +194,17 @@ namespace Solitaire
 			return result;
 		}
 
-		public static int CountMoves(D.O tracker, int column, int suit, int columnCount, int depth)
+		public static int CountHolders(D.O tracker, int observer, int suit, int seatCount, int depth)
 		{
-			int moves = 0;
-			for (int other = 0; other < columnCount; other++)
+			int holders = 0;
+			for (int other = 0; other < seatCount; other++)
 			{
-				if (other != column && tracker.K(column, other, suit).Count > 0)
+				if (other != observer && tracker.K(observer, other, suit).Count > 0)
 				{
-					moves++;
+					holders++;
 				}
 			}
-			return moves;
+			return holders;
 		}
 	}
 
@@ -212,7 +212,7 @@ namespace Solitaire
 	{
 		/// <summary>
 		/// Round state, stored in v by Initialize: which cards have been recorded, one pile of
-		/// set-aside pass cards per seat in columns, the passing step counter, and the moveTracker
+		/// set-aside pass cards per seat in piles, the passing step counter, and the moveTracker
 		/// and solver that Reset replaces.
 		/// </summary>
 		public sealed class BoardState : D.I.r
@@ -223,7 +223,7 @@ namespace Solitaire
 			/// Latches true once a card with P of 4 is recorded or accepted by CanDropOn; until
 			/// then CanDropOn refuses such a lead unless the hand holds nothing else.
 			/// </summary>
-			public bool completed;
+			public bool heartsBroken;
 			internal D.O moveTracker;
 			internal Solver solver;
 			/// <summary>
@@ -231,10 +231,10 @@ namespace Solitaire
 			/// rank r of that suit is recorded. Reset rebuilds both and must run before RecordCard.
 			/// </summary>
 			public int[] suitCounts = new int[4];
-			public bool hasTopCard;
+			public bool queenPlayed;
 			public ArrayList[] suitFlags = new ArrayList[4];
 			public short ranks;
-			public D.L[] columns;
+			public D.L[] piles;
 			private short stepCount;
 			public bool advanced;
 			/// <summary>
@@ -251,44 +251,44 @@ namespace Solitaire
 			/// <summary>
 			/// Seat dealt the card with O 1 and P 2; BeginPlay starts the first trick there.
 			/// </summary>
-			public int resumeColumn;
+			public int firstLeader;
 			/// <summary>
 			/// Last seat to take a trick holding the suit-1 card of rank o.d; DrawColumns draws
 			/// that card over its score stack.
 			/// </summary>
-			public int hintColumn;
+			public int queenTaker;
 			private int phase = 1;
 			public bool pending = true;
 			
-			public BoardState(int rankCount, int columnCount)
+			public BoardState(int rankCount, int seatCount)
 			{
 				ranks = (short)rankCount;
 				if (ranks != 9)
 				{
 					threshold = 49;
 				}
-				columns = new D.L[columnCount];
-				for (int index = 0; index < columnCount; index++)
+				piles = new D.L[seatCount];
+				for (int index = 0; index < seatCount; index++)
 				{
-					columns[index] = new D.L();
+					piles[index] = new D.L();
 				}
 			}
 			/// <summary>
 			/// Updates round knowledge for one played card, with card.P read as the 1-based suit
 			/// and shifted to index the arrays, so a value outside 1 to 4 indexes out of range.
-			/// hasTopCard latches when the suit-1 card of rank ranks − 2 is recorded.
+			/// queenPlayed latches when the suit-1 card of rank ranks − 2 is recorded.
 			/// </summary>
 			public void RecordCard(D.M card)
 			{
 				int suit = card.P;
-				if (!completed)
+				if (!heartsBroken)
 				{
-					completed = suit == 4;
+					heartsBroken = suit == 4;
 				}
 				suit--;
-				if (!hasTopCard)
+				if (!queenPlayed)
 				{
-					hasTopCard = suit == 0 && card.O == ranks - 2;
+					queenPlayed = suit == 0 && card.O == ranks - 2;
 				}
 				suitCounts[suit] = suitCounts[suit] + 1;
 				suitFlags[suit][card.O - 1] = false;
@@ -296,7 +296,7 @@ namespace Solitaire
 			/// <summary>
 			/// Starts a round: the old tracker is disposed before being replaced, every rank of
 			/// every suit is marked unplayed, deck is handed to the new tracker through X, and a
-			/// fresh Solver clears stalled and activeColumn.
+			/// fresh Solver clears pointsSplit and soleScorer.
 			/// </summary>
 			public void Reset(ref D.L deck)
 			{
@@ -304,9 +304,9 @@ namespace Solitaire
 				{
 					moveTracker.Dispose();
 				}
-				completed = false;
+				heartsBroken = false;
 				moveTracker = new D.O();
-				hasTopCard = false;
+				queenPlayed = false;
 				for (int suit = 0; suit < 4; suit++)
 				{
 					suitCounts[suit] = 0;
@@ -395,7 +395,7 @@ namespace Solitaire
 			{
 				get
 				{
-					advanced = ++stepCount % columns.Length != 0;
+					advanced = ++stepCount % piles.Length != 0;
 					done = false;
 					return advanced;
 				}
@@ -403,42 +403,42 @@ namespace Solitaire
 			/// <summary>
 			/// Acts only before the first AdvanceStep, while stepCount is still 0.
 			/// </summary>
-			public void DealStock(D.L stock)
+			public void PlacePiles(D.L trick)
 			{
 				if (stepCount == 0)
 				{
 					int index = 0;
-					foreach (D.L column in columns)
+					foreach (D.L pile in piles)
 					{
-						column.E(stock.B(index++), columns.Length, 0f, 0f);
+						pile.E(trick.B(index++), piles.Length, 0f, 0f);
 					}
 				}
 			}
-			public void PaintColumns(PaintEventArgs args)
+			public void PaintPiles(PaintEventArgs args)
 			{
-				foreach (D.L column in columns)
+				foreach (D.L pile in piles)
 				{
-					column.A(args);
+					pile.A(args);
 				}
 			}
 			/// <summary>
 			/// Returns the first seat whose pile is empty; when every pile holds cards it returns 0
 			/// and clears advanced, which ends setting aside in ResolveTurn.
 			/// </summary>
-			public int FirstEmptyColumn
+			public int FirstEmptyPile
 			{
 				get
 				{
 					int index = 0;
-					foreach (D.L column in columns)
+					foreach (D.L pile in piles)
 					{
-						if (column.Count == 0)
+						if (pile.Count == 0)
 						{
 							break;
 						}
 						index++;
 					}
-					if (index == columns.Length)
+					if (index == piles.Length)
 					{
 						index = 0;
 						advanced = false;
@@ -451,16 +451,16 @@ namespace Solitaire
 			/// to column − 1, otherwise two seats away, each wrapping. With four seats, seat 3
 			/// passes to 0, 2 and 1 on steps 1, 2 and 3.
 			/// </summary>
-			public int NextColumn(int column)
+			public int Receiver(int column)
 			{
 				int result;
-				switch (stepCount % columns.Length)
+				switch (stepCount % piles.Length)
 				{
 				case 1:
-					result = column + 1 == columns.Length ? 0 : column + 1;
+					result = column + 1 == piles.Length ? 0 : column + 1;
 					break;
 				case 2:
-					result = column - 1 < 0 ? columns.Length - 1 : column - 1;
+					result = column - 1 < 0 ? piles.Length - 1 : column - 1;
 					break;
 				default:
 					result = column - 2 < 0 ? column + 2 : column - 2;
@@ -475,9 +475,9 @@ namespace Solitaire
 			public bool FindFirstNonEmpty(out int index)
 			{
 				index = 0;
-				foreach (D.L column in columns)
+				foreach (D.L pile in piles)
 				{
-					if (column.Count != 0)
+					if (pile.Count != 0)
 					{
 						return true;
 					}
@@ -489,7 +489,7 @@ namespace Solitaire
 			{
 				if (target != 0)
 				{
-					for (int column = 0; column < columns.Length; column++)
+					for (int column = 0; column < piles.Length; column++)
 					{
 						moveTracker.K(target, column, suit).Remove(rank);
 					}
@@ -509,7 +509,7 @@ namespace Solitaire
 					int rank = card.O;
 					int suit = card.P;
 					bool hit = roll(100) <= chance;
-					for (int column = 0; column < columns.Length; column++)
+					for (int column = 0; column < piles.Length; column++)
 					{
 						if (column != source)
 						{
@@ -524,12 +524,12 @@ namespace Solitaire
 							{
 								if (hit)
 								{
-									for (int other = 0; other < columns.Length; other++)
+									for (int other = 0; other < piles.Length; other++)
 									{
 										moveTracker.K(source, other, suit).Remove(rank);
 									}
 								}
-								for (int other = 1; other < columns.Length; other++)
+								for (int other = 1; other < piles.Length; other++)
 								{
 									if (moveTracker.K(other, target, suit).IndexOf(rank) == -1)
 									{
@@ -547,17 +547,17 @@ namespace Solitaire
 				list.Add(rank);
 				list.Sort();
 			}
-			public bool IsStepStart
+			public bool IsNoPassRound
 			{
 				get
 				{
-					return stepCount % columns.Length == 0;
+					return stepCount % piles.Length == 0;
 				}
 			}
 
 			/// <summary>
 			/// Returns the current phase and moves on: four seats cycle 1, 3, 2, 0 and three seats
-			/// 1, 2, 0. These equal NextColumn(0) on steps 1, 2 and 3, the seat receiving seat 0's
+			/// 1, 2, 0. These equal Receiver(0) on steps 1, 2 and 3, the seat receiving seat 0's
 			/// pass, with 0 for no pass; ResolveTurn appends that seat's E to W(7). Reading it
 			/// clears pending.
 			/// </summary>
@@ -572,7 +572,7 @@ namespace Solitaire
 						phase = 1;
 						break;
 					case 1:
-						if (columns.Length == 3)
+						if (piles.Length == 3)
 						{
 							phase++;
 						}
@@ -642,7 +642,7 @@ namespace Solitaire
 				spacing += offset;
 			}
 			d.E(new Point(spacing, middle + Height - global::D.J.b - spacing >> 1), 1, offset, 0f);
-			State.DealStock(d);
+			State.PlacePiles(d);
 			if (++g == n.Length)
 			{
 				g = 0;
@@ -653,8 +653,8 @@ namespace Solitaire
 
 		/// <summary>
 		/// Adds the points in d to p[g]: o.b when d holds the suit-1 card of rank o.d, which also
-		/// makes g the hintColumn, plus d.Q(SuitCount). The first scorer becomes activeColumn; a
-		/// different later scorer sets stalled and resets activeColumn to −1, after which neither
+		/// makes g the queenTaker, plus d.Q(SuitCount). The first scorer becomes soleScorer; a
+		/// different later scorer sets pointsSplit and resets soleScorer to −1, after which neither
 		/// changes until Reset.
 		/// </summary>
 		protected override void ProcessSelection()
@@ -663,7 +663,7 @@ namespace Solitaire
 			if (d.O(1, o.d))
 			{
 				points += o.b;
-				State.hintColumn = g;
+				State.queenTaker = g;
 			}
 			points += d.Q(SuitCount);
 			if (points != 0)
@@ -674,16 +674,16 @@ namespace Solitaire
 				{
 					State.done = false;
 				}
-				if (!State.solver.stalled)
+				if (!State.solver.pointsSplit)
 				{
-					if (State.solver.activeColumn == -1)
+					if (State.solver.soleScorer == -1)
 					{
-						State.solver.activeColumn = g;
+						State.solver.soleScorer = g;
 					}
-					else if (State.solver.activeColumn != g)
+					else if (State.solver.soleScorer != g)
 					{
-						State.solver.stalled = true;
-						State.solver.activeColumn = -1;
+						State.solver.pointsSplit = true;
+						State.solver.soleScorer = -1;
 					}
 				}
 			}
@@ -701,7 +701,7 @@ namespace Solitaire
 		/// Decides whether seat 0 may play card, setting message w when not. While e is empty, the
 		/// lead must be the card with P 2 and O 1, and a follower may not play P 4 or the suit-1
 		/// card of rank o.d, except with four seats when the hand's P 4 count equals o.b, or equals
-		/// o.c and the card is that one. Later leads of P 4 need completed or a hand of only that
+		/// o.c and the card is that one. Later leads of P 4 need heartsBroken or a hand of only that
 		/// suit. Otherwise an off-suit card is refused while i[0] holds the lead suit.
 		/// </summary>
 		protected override bool CanDropOn(D.M card)
@@ -742,15 +742,15 @@ namespace Solitaire
 			}
 			else if (d.Count == 0)
 			{
-				if (!State.completed && hearts != i[0].Count && isHeart)
+				if (!State.heartsBroken && hearts != i[0].Count && isHeart)
 				{
 					w = W(5);
 					return false;
 				}
-				// Playing P 4 sets completed at once, so later leads of that suit are allowed.
+				// Playing P 4 sets heartsBroken at once, so later leads of that suit are allowed.
 				if (isHeart)
 				{
-					State.completed = true;
+					State.heartsBroken = true;
 				}
 				return true;
 			}
@@ -762,14 +762,14 @@ namespace Solitaire
 			}
 			if (isHeart)
 			{
-				State.completed = true;
+				State.heartsBroken = true;
 			}
 			return true;
 		}
 
 		/// <summary>
 		/// Deals one card from the end of m to seat g and rotates g; the seat receiving the card
-		/// with O 1 and P 2 becomes resumeColumn. With m empty it sets pending, so ResolveTurn
+		/// with O 1 and P 2 becomes firstLeader. With m empty it sets pending, so ResolveTurn
 		/// builds the pass message, and defers to the base.
 		/// </summary>
 		protected override void DealNext()
@@ -785,7 +785,7 @@ namespace Solitaire
 			D.M card = m[count];
 			if (card.O == 1 && card.P == 2)
 			{
-				State.resumeColumn = g;
+				State.firstLeader = g;
 			}
 			i[g].A(ref m, count, g != 0);
 			if (++g == n.Length)
@@ -831,7 +831,7 @@ namespace Solitaire
 			int leadSuit = d[0].P;
 			D.M card = null;
 			bool firstTrick = e.Count == 0;
-			bool canDump = State.solver.stalled || State.solver.activeColumn != g;
+			bool canDump = State.solver.pointsSplit || State.solver.soleScorer != g;
 			if (hand.Q(leadSuit) == 0)
 			{
 				if (hand.O(1, o.d) && canDump && !firstTrick)
@@ -878,7 +878,7 @@ namespace Solitaire
 			else
 			{
 				int rank = d.X(leadSuit).O;
-				bool playLow = State.solver.activeColumn == 0 && p[0] > o.b * 3 / 2 || !canDump;
+				bool playLow = State.solver.soleScorer == 0 && p[0] > o.b * 3 / 2 || !canDump;
 				// When the S call returns true it has updated rank, and hand.X(leadSuit, rank) is
 				// played; otherwise M_ picks from the lead suit.
 				if (playLow && State.moveTracker.S(g, 0, d.Count, leadSuit, ref rank, playLow) || !playLow && State.moveTracker.S(g, leadSuit, d.Count, ref rank))
@@ -912,7 +912,7 @@ namespace Solitaire
 
 		/// <summary>
 		/// Draws n[player].D for each seat with non-zero p, the score stacks through E, then the
-		/// suit-1 card of rank o.d over the hintColumn stack. p[hintColumn] is lowered by o.c for
+		/// suit-1 card of rank o.d over the queenTaker stack. p[queenTaker] is lowered by o.c for
 		/// the drawing and restored at the end; the empty catch lets the restore still run after a
 		/// drawing error.
 		/// </summary>
@@ -924,7 +924,7 @@ namespace Solitaire
 			{
 				left = 15;
 			}
-			p[State.hintColumn] -= o.c;
+			p[State.queenTaker] -= o.c;
 			// Row gap: the height below D.J.n, less 20, rows card heights and the label height,
 			// spread over rows − 1 gaps, plus one card height.
 			int step = (Height - global::D.J.n.Bottom - 20 - rows * global::D.J.b - H.P.g.Height) / (rows - 1) + global::D.J.b;
@@ -950,16 +950,16 @@ namespace Solitaire
 				E(p, origins, offsets, graphics);
 				using (Bitmap bitmap = new D.M(1, o.d).q)
 				{
-					bounds = new Rectangle(origins[State.hintColumn], new Size(global::D.J.a, global::D.J.b));
-					// Raised one step for each unit of the lowered p[hintColumn] beyond one.
-					bounds.Offset(0, -step * (p[State.hintColumn] - 1));
+					bounds = new Rectangle(origins[State.queenTaker], new Size(global::D.J.a, global::D.J.b));
+					// Raised one step for each unit of the lowered p[queenTaker] beyond one.
+					bounds.Offset(0, -step * (p[State.queenTaker] - 1));
 					graphics.DrawImage(bitmap, bounds, 0, 0, global::D.J.a, global::D.J.b, GraphicsUnit.Pixel, global::D.M.c.d);
 				}
 			}
 			catch
 			{
 			}
-			p[State.hintColumn] += o.c;
+			p[State.queenTaker] += o.c;
 		}
 
 		public GameBoard(D.G[] players, int index, Module module) : base(players, index, module)
@@ -1072,7 +1072,7 @@ namespace Solitaire
 		}
 
 		/// <summary>
-		/// Acts only once seat 0's hand is empty: l absorbs the round through BuildLayout,
+		/// Acts only once seat 0's hand is empty: l absorbs the round through AddRound,
 		/// shortDeck being true whenever o.a is not 52, before deferring to the base; otherwise
 		/// returns false.
 		/// </summary>
@@ -1080,7 +1080,7 @@ namespace Solitaire
 		{
 			if (i[0].Count == 0)
 			{
-				Solver.BuildLayout(p, ref l, o.a != 52);
+				Solver.AddRound(p, ref l, o.a != 52);
 				A_(Point.Empty);
 				return base.TryDealStock();
 			}
@@ -1101,7 +1101,7 @@ namespace Solitaire
 		{
 			base.OnPaint(args);
 			u(args);
-			State.PaintColumns(args);
+			State.PaintPiles(args);
 		}
 
 		/// <summary>
@@ -1131,7 +1131,7 @@ namespace Solitaire
 
 		/// <summary>
 		/// While some pile holds cards, computer seats still lacking a pile set theirs aside first;
-		/// once all hold cards, PassCards handles the first non-empty pile toward NextColumn per
+		/// once all hold cards, PassCards handles the first non-empty pile toward Receiver per
 		/// call, and after the last seat BeginPlay starts. With every pile empty a new round
 		/// begins: Reset, then AdvanceStep either lets seat 0 choose through MoveCard or goes
 		/// straight to BeginPlay.
@@ -1142,14 +1142,14 @@ namespace Solitaire
 			if (State.FindFirstNonEmpty(out column))
 			{
 				// Read before advanced is tested because reading it can clear advanced.
-				int empty = State.FirstEmptyColumn;
+				int empty = State.FirstEmptyPile;
 				if (State.advanced && empty != 0)
 				{
 					SetAsidePass(empty);
 				}
 				else
 				{
-					PassCards(column, State.NextColumn(column));
+					PassCards(column, State.Receiver(column));
 					if (column == i.Length - 1)
 					{
 						BeginPlay();
@@ -1191,7 +1191,7 @@ namespace Solitaire
 				t = global::D.F.Q.AwaitingPass;
 				return;
 			}
-			if (State.columns[0].Count < 2)
+			if (State.piles[0].Count < 2)
 			{
 				D.L hand = card.C;
 				card.a -= hand.b;
@@ -1211,7 +1211,7 @@ namespace Solitaire
 		/// </summary>
 		private void SetAside(D.M card, int column)
 		{
-			State.columns[column].A(ref i[column], i[column].IndexOf(card), false);
+			State.piles[column].A(ref i[column], i[column].IndexOf(card), false);
 		}
 
 		/// <summary>
@@ -1251,16 +1251,16 @@ namespace Solitaire
 
 		/// <summary>
 		/// In a round without passing moveTracker.W(ref i, ref n) runs first. Play begins at
-		/// resumeColumn; when that is a computer seat, its i[g].P(2) goes to C and g moves on, so
+		/// firstLeader; when that is a computer seat, its i[g].P(2) goes to C and g moves on, so
 		/// base.ResolveTurn continues from the next seat.
 		/// </summary>
 		private void BeginPlay()
 		{
-			if (State.IsStepStart)
+			if (State.IsNoPassRound)
 			{
 				State.moveTracker.W(ref i, ref n);
 			}
-			g = State.resumeColumn;
+			g = State.firstLeader;
 			if (g != 0)
 			{
 				C(i[g].P(2), ref i[g]);
@@ -1290,12 +1290,12 @@ namespace Solitaire
 		}
 
 		/// <summary>
-		/// Only while hasTopCard is false and points are split does it try M_ for the suit-1
+		/// Only while queenPlayed is false and points are split does it try M_ for the suit-1
 		/// card of rank o.d; success is recorded by TrackPlayedCard.
 		/// </summary>
 		protected override void TryAutoComplete()
 		{
-			if (!State.hasTopCard && State.solver.stalled && M_(1, o.d, false, ref State.moveTracker))
+			if (!State.queenPlayed && State.solver.pointsSplit && M_(1, o.d, false, ref State.moveTracker))
 			{
 				TrackPlayedCard();
 			}
@@ -1303,9 +1303,9 @@ namespace Solitaire
 
 		/// <summary>
 		/// Chooses the lead for computer seat g. P 4 cards, assumed last, are left out unless
-		/// completed or the hand holds nothing else. It takes the lowest ComputeCandidates score,
+		/// heartsBroken or the hand holds nothing else. It takes the lowest ComputeCandidates score,
 		/// except that while g is the sole scorer a positive score is preferred, highest first.
-		/// With points split, hasTopCard false and the top suit-1 card at least o.d, the search
+		/// With points split, queenPlayed false and the top suit-1 card at least o.d, the search
 		/// starts after the suit-1 cards when a later card has a score.
 		/// </summary>
 		protected override void SelectColumn(bool selected)
@@ -1313,7 +1313,7 @@ namespace Solitaire
 			D.L hand = i[g];
 			int limit = hand.Count;
 			int hearts = hand.Q(SuitCount);
-			if (limit != hearts && !State.completed)
+			if (limit != hearts && !State.heartsBroken)
 			{
 				limit -= hearts;
 			}
@@ -1323,7 +1323,7 @@ namespace Solitaire
 			{
 				int start = 0;
 				D.M topSpade = hand.X(1);
-				if (!State.hasTopCard && State.solver.stalled && !(topSpade is null) && topSpade.O >= o.d)
+				if (!State.queenPlayed && State.solver.pointsSplit && !(topSpade is null) && topSpade.O >= o.d)
 				{
 					// Assumes the suit-1 cards come first in hand.
 					start = hand.Q(1);
@@ -1342,7 +1342,7 @@ namespace Solitaire
 					}
 				}
 				Solver.CardComparison callback = Solver.IsLessThan;
-				choice = Solver.FindExtreme(candidates, limit, callback, (!State.solver.stalled && State.solver.activeColumn == g) ? Solver.IsGreaterThan : callback, start);
+				choice = Solver.FindExtreme(candidates, limit, callback, (!State.solver.pointsSplit && State.solver.soleScorer == g) ? Solver.IsGreaterThan : callback, start);
 			}
 			C(hand[choice], ref hand);
 			TrackPlayedCard();
@@ -1469,7 +1469,7 @@ namespace Solitaire
 		}
 
 		/// <summary>
-		/// Records the last card in d. A P 4 card opening the trick before completed is set, which
+		/// Records the last card in d. A P 4 card opening the trick before heartsBroken is set, which
 		/// SelectColumn allows only when the hand holds nothing else, calls moveTracker.W(g, s) for
 		/// suits 1 to 3; a card off the lead suit shows g void in that suit, so it calls
 		/// moveTracker.W(g, d[0].P). RecordCard runs after these checks.
@@ -1477,7 +1477,7 @@ namespace Solitaire
 		private void TrackPlayedCard()
 		{
 			D.M card = d[d.Count - 1];
-			if (d.Count == 1 && !State.completed && card.P == SuitCount)
+			if (d.Count == 1 && !State.heartsBroken && card.P == SuitCount)
 			{
 				int suit = 1;
 				while (suit < SuitCount)
@@ -1540,7 +1540,7 @@ namespace Solitaire
 		/// </summary>
 		private void SetAsidePass(int column)
 		{
-			if (State.NextColumn(column) == 0 && B(100) <= n[column].A)
+			if (State.Receiver(column) == 0 && B(100) <= n[column].A)
 			{
 				int limit = i.Length - 1;
 				int spadeCount;

@@ -4,7 +4,7 @@ namespace Solitaire
 	{
 		/// <summary>
 		/// Moves seat column's set-aside pile into hand target, face up only for seat 0, and sorts that
-		/// hand; the receiver of the card with P 2 and O 1 becomes resumeColumn. The first pass fills
+		/// hand; the receiver of the card with P 2 and O 1 becomes firstLeader. The first pass fills
 		/// moveTracker from the hands, as BeginPlay does only in a round without passing; each card
 		/// then reaches the tracker through RemoveCard, and the pile through ApplyRandomMove with
 		/// n[column].A as the chance.
@@ -15,12 +15,12 @@ namespace Solitaire
 			{
 				State.moveTracker.W(ref i, ref n);
 			}
-			D.L pile = State.columns[column];
+			D.L pile = State.piles[column];
 			foreach (D.M card in pile)
 			{
 				if (card.P == 2 && card.O == 1)
 				{
-					State.resumeColumn = target;
+					State.firstLeader = target;
 				}
 				State.RemoveCard(card.P, card.O, column, target);
 			}

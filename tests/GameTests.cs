@@ -64,7 +64,7 @@ public class GameTests
 			{
 				for (int seat = 0; seat < 4; seat++)
 				{
-					piles[seat] = piles[seat] ?? (table.State.columns[seat].Count == 3 ? new ArrayList(table.State.columns[seat]) : null);
+					piles[seat] = piles[seat] ?? (table.State.piles[seat].Count == 3 ? new ArrayList(table.State.piles[seat]) : null);
 				}
 				table.Step();
 			}
@@ -74,7 +74,7 @@ public class GameTests
 				foreach (D.M card in piles[seat])
 				{
 					// Only the two of clubs may already lie in the trick, led by its new holder.
-					Assert.True(card.C == board.i[target] || card.C == board.d && table.State.resumeColumn == target);
+					Assert.True(card.C == board.i[target] || card.C == board.d && table.State.firstLeader == target);
 				}
 				D.L hand = board.i[seat];
 				for (int index = 1; index < hand.Count; index++)
@@ -102,12 +102,12 @@ public class GameTests
 		{
 			table.Act();
 		}
-		while (table.State.columns[3].Count == 0)
+		while (table.State.piles[3].Count == 0)
 		{
 			table.Step();
 		}
 		// West's pile, going left to North, gets the two of clubs for one of its cards.
-		D.L pile = table.State.columns[1];
+		D.L pile = table.State.piles[1];
 		foreach (D.L hand in board.i)
 		{
 			D.L from = hand;
@@ -119,7 +119,7 @@ public class GameTests
 		}
 		table.Run();
 		Assert.True(board.d[0].P == 2 && board.d[0].O == 1);
-		Assert.Equal(2, table.State.resumeColumn);
+		Assert.Equal(2, table.State.firstLeader);
 	}
 
 	[Fact]
@@ -227,7 +227,7 @@ public class GameTests
 			}
 			ArrayList hand = new ArrayList(board.i[board.g]);
 			int count = board.d.Count;
-			bool broken = table.State.completed;
+			bool broken = table.State.heartsBroken;
 			bool first = board.e.Count == 0;
 			bool tricks = board.stage == I.Stage.Tricks;
 			table.Step();
@@ -279,7 +279,7 @@ public class GameTests
 	{
 		Table table = new Table();
 		table.Position(0, hand, trick, firstTrick);
-		table.State.completed = broken;
+		table.State.heartsBroken = broken;
 		table.board.w = null;
 		D.M card = table.board.i[0].X(suit, rank);
 		table.Click(card);
@@ -317,7 +317,7 @@ public class GameTests
 	public void AutoMove_OnlyScorerPlaysTheSpadeAboveItsLowestQueen()
 	{
 		Table table = Tracked(new int[] { 1, 11, 1, 12, 2, 5 }, new int[] { 1, 13 });
-		table.State.solver.activeColumn = 1;
+		table.State.solver.soleScorer = 1;
 		table.Step();
 		Assert.Equal(new int[] { 1, 12 }, new int[] { table.board.d[1].P, table.board.d[1].O });
 	}
@@ -346,7 +346,7 @@ public class GameTests
 	private static int[] Dump(int[] hand, int[] trick)
 	{
 		Table table = Tracked(hand, trick);
-		table.State.solver.stalled = true;
+		table.State.solver.pointsSplit = true;
 		table.Step();
 		D.M card = table.board.d[1];
 		Assert.Equal(card.P != trick[0], table.State.moveTracker.K(2, 1, trick[0]).Count == 0);
@@ -397,13 +397,13 @@ public class GameTests
 	public void BuildLayout_ShootingTheMoonAndKeepingThirteenRows()
 	{
 		ArrayList[] totals = new ArrayList[] { new ArrayList(), new ArrayList(), new ArrayList(), new ArrayList() };
-		Solver.BuildLayout(new int[] { 0, 0, 26, 0 }, ref totals, false);
+		Solver.AddRound(new int[] { 0, 0, 26, 0 }, ref totals, false);
 		Assert.Equal(new object[] { 26, 26, 0, 26 }, Row(totals, 0));
-		Solver.BuildLayout(new int[] { 18, 0, 0, 0 }, ref totals, true);
+		Solver.AddRound(new int[] { 18, 0, 0, 0 }, ref totals, true);
 		Assert.Equal(new object[] { 26, 44, 18, 44 }, Row(totals, 1));
 		for (int round = 0; round < 12; round++)
 		{
-			Solver.BuildLayout(new int[] { 1, 2, 3, 4 }, ref totals, false);
+			Solver.AddRound(new int[] { 1, 2, 3, 4 }, ref totals, false);
 		}
 		Assert.Equal(13, totals[0].Count);
 		Assert.Equal(new object[] { 26, 44, 18, 44 }, Row(totals, 0));

@@ -124,14 +124,14 @@ namespace D
 
 		/// <summary>
 		/// Chooses for seat the rank that surely takes the trick: one above rank and above all that
-		/// a later seat may hold of suit, looked for only while Solver.CountMoves finds another seat
+		/// a later seat may hold of suit, looked for only while Solver.CountHolders finds another seat
 		/// that may still hold the suit; the lowest such rank when low is set, else the highest.
 		/// False when no rank surely takes it.
 		/// </summary>
 		public bool S(int seat, int depth, int played, int suit, ref int rank, bool low)
 		{
 			int beat = rank;
-			if (Solitaire.Solver.CountMoves(this, seat, suit, hands.Length, depth) > 0)
+			if (Solitaire.Solver.CountHolders(this, seat, suit, hands.Length, depth) > 0)
 			{
 				beat = Math.Max(beat, Top(seat, played, suit));
 			}
